@@ -1,0 +1,9 @@
+namespace BidentifieR100
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App
+    {
+    }
+}
