@@ -485,8 +485,8 @@ namespace BidentifieR100
             {
                 // Streaming is stopped and client mode is sent before the SSH link is dropped,
                 // because the device is expected to leave its own network once it switches.
-                SSH.SendToMcuSsh(OptixCmd.SSH_STARTSTREAM_OFF, _mainWindow.sshClient);
-                string ret = SSH.SendToMcuSsh(OptixCmd.WIFI_CLIENT, _mainWindow.sshClient);
+                SSH.SendToMcuSsh(EvdebexCmd.SSH_STARTSTREAM_OFF, _mainWindow.sshClient);
+                string ret = SSH.SendToMcuSsh(EvdebexCmd.WIFI_CLIENT, _mainWindow.sshClient);
                 try
                 {
                     _mainWindow.sshClient.Disconnect();

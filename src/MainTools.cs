@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Input;
 using BidentifieR100.Protocols;
 using Accord.Video.FFMPEG;
-using BidentifieR100.Online;
 using EvdebexSDK.Communication;
 using Renci.SshNet;
 using System.Timers;

@@ -5,7 +5,7 @@ using AxAXVLC;
 using BidentifieR100.Interfaces;
 using BidentifieR100.Protocols;
 using EvdebexSDK.Communication;
-using EvdebexSDK.Communication.CommunicationRS232;
+using static EvdebexSDK.Communication.CommunicationRS232;
 using Renci.SshNet;
 using SDK;
 using SimpleWifi;
@@ -90,6 +90,8 @@ namespace BidentifieR100
         private int videoResolutionIndex = 2;   //camera output resolution index
 
         private Accord.Controls.VideoSourcePlayer videoSourcePlayer;
+
+        private AxVLCPlugin2 axVLC;   //vlc player for wifi video stream
 
         bool is64;
 

@@ -23,10 +23,10 @@ namespace BidentifieR100
                     if (command.Contains("websimulator"))
                     {
                         var cmd1 = sshClient.RunCommand(command);
-                        if (command == OptixCmd.SSH_Status)
+                        if (command == EvdebexCmd.SSH_Status)
                             Thread.Sleep(3000);
                         Thread.Sleep(650);
-                        var cmd = sshClient.RunCommand(OptixCmd.READ_SSH);
+                        var cmd = sshClient.RunCommand(EvdebexCmd.READ_SSH);
                         ret = cmd.Result;
                     }
                     else

@@ -9,6 +9,7 @@ using BidentifieR100.Protocols;
 using EvdebexSDK.Communication;
 using RS232Comm = EvdebexSDK.Communication.CommunicationRS232.RS232Comm;
 using SimpleWifi;
+using SDK;
 namespace BidentifieR100
 {
     /// <summary>
