@@ -60,7 +60,7 @@ namespace BidentifieR100
                     // end of playlist.txt.
                     using (var fileStream = System.IO.File.OpenWrite(AppDomain.CurrentDomain.BaseDirectory + "playlist.txt"))
                     {
-                        sftp.DownloadFile("/home/user/bidentifier/playlist.txt", fileStream);
+                        sftp.DownloadFile("/bdr/playlist.txt", fileStream);
                     }
                     sftp.Disconnect();
                 }
