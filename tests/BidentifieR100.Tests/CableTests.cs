@@ -2,7 +2,6 @@ using BidentifieR100.Interfaces;
 using BidentifieR100.Protocols;
 using EvdebexSDK.Communication;
 using SDK;
-using System;
 using System.Text;
 using Xunit;
 
