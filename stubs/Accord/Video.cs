@@ -149,21 +149,26 @@ namespace Accord.Video.FFMPEG
     }
 
     /// <summary>
-    /// Writes each frame, scaled to the opened size, as a JPEG after the one before: a motion-JPEG
-    /// stream.
+    /// Writes each frame, scaled to the opened size, as a JPEG chunk of an AVI file with one
+    /// motion-JPEG video stream; the index and the frame counts in the headers are written at Close.
     /// </summary>
     public class VideoFileWriter : IDisposable
     {
         private readonly object sync = new object();
-        private Stream stream;
+        private readonly List<int> frameLengths = new List<int>();
+        private BinaryWriter writer;
         private Size size;
+        private int frameRate;
 
         public void Open(string fileName, int width, int height, int frameRate, VideoCodec codec, int bitRate)
         {
             lock (sync)
             {
-                stream = File.Create(fileName);
+                writer = new BinaryWriter(File.Create(fileName));
                 size = new Size(width, height);
+                this.frameRate = frameRate;
+                frameLengths.Clear();
+                WriteHeaders(0, 0);
             }
         }
 
@@ -172,8 +177,17 @@ namespace Accord.Video.FFMPEG
             lock (sync)
             {
                 using (Bitmap scaled = new Bitmap(frame, size))
+                using (MemoryStream jpeg = new MemoryStream())
                 {
-                    scaled.Save(stream, ImageFormat.Jpeg);
+                    scaled.Save(jpeg, ImageFormat.Jpeg);
+                    WriteFourCC("00dc");
+                    writer.Write((int)jpeg.Length);
+                    writer.Write(jpeg.ToArray());
+                    if (jpeg.Length % 2 == 1)
+                    {
+                        writer.Write((byte)0);
+                    }
+                    frameLengths.Add((int)jpeg.Length);
                 }
             }
         }
@@ -182,14 +196,87 @@ namespace Accord.Video.FFMPEG
         {
             lock (sync)
             {
-                stream?.Dispose();
-                stream = null;
+                if (writer == null)
+                {
+                    return;
+                }
+                int moviSize = (int)writer.BaseStream.Position - 220;
+                WriteFourCC("idx1");
+                writer.Write(frameLengths.Count * 16);
+                int offset = 4;
+                foreach (int length in frameLengths)
+                {
+                    WriteFourCC("00dc");
+                    writer.Write(0x10);
+                    writer.Write(offset);
+                    writer.Write(length);
+                    offset += 8 + length + length % 2;
+                }
+                WriteHeaders((int)writer.BaseStream.Length - 8, moviSize);
+                writer.Dispose();
+                writer = null;
             }
         }
 
         public void Dispose()
         {
             Close();
+        }
+
+        /// <summary>
+        /// RIFF 'AVI ', its header list with the main header and one MJPG stream, and the head of
+        /// the 'movi' list, 224 bytes from the start of the file.
+        /// </summary>
+        private void WriteHeaders(int riffSize, int moviSize)
+        {
+            writer.Seek(0, SeekOrigin.Begin);
+            WriteFourCC("RIFF");
+            writer.Write(riffSize);
+            WriteFourCC("AVI ");
+            WriteFourCC("LIST");
+            writer.Write(192);
+            WriteFourCC("hdrl");
+            WriteFourCC("avih");
+            writer.Write(56);
+            foreach (int value in new[] { 1000000 / frameRate, 0, 0, 0x10, frameLengths.Count, 0, 1, 0, size.Width, size.Height, 0, 0, 0, 0 })
+            {
+                writer.Write(value);
+            }
+            WriteFourCC("LIST");
+            writer.Write(116);
+            WriteFourCC("strl");
+            WriteFourCC("strh");
+            writer.Write(56);
+            WriteFourCC("vids");
+            WriteFourCC("MJPG");
+            foreach (int value in new[] { 0, 0, 0, 1, frameRate, 0, frameLengths.Count, 0, -1, 0 })
+            {
+                writer.Write(value);
+            }
+            foreach (short value in new short[] { 0, 0, (short)size.Width, (short)size.Height })
+            {
+                writer.Write(value);
+            }
+            WriteFourCC("strf");
+            writer.Write(40);
+            writer.Write(40);
+            writer.Write(size.Width);
+            writer.Write(size.Height);
+            writer.Write((short)1);
+            writer.Write((short)24);
+            WriteFourCC("MJPG");
+            foreach (int value in new[] { size.Width * size.Height * 3, 0, 0, 0, 0 })
+            {
+                writer.Write(value);
+            }
+            WriteFourCC("LIST");
+            writer.Write(moviSize);
+            WriteFourCC("movi");
+        }
+
+        private void WriteFourCC(string code)
+        {
+            writer.Write(System.Text.Encoding.ASCII.GetBytes(code));
         }
     }
 }

@@ -75,7 +75,7 @@ namespace BidentifieR100.Tests
             Exchange(EvdebexCmd.DeviceStandByOff);
             Assert.Equal(2, Exchange(EvdebexCmd.GetStandByStatus)[3]);
 
-            foreach (byte[] frame in new[] { EvdebexCmd.DeviceTurnOff, EvdebexCmd.DeviceTurnOn, EvdebexCmd.DISPLAY_TURN_OFF, EvdebexCmd.DISPLAY_TURN_ON, commands.Disconnect() })
+            foreach (byte[] frame in new[] { EvdebexCmd.DeviceTurnOff, EvdebexCmd.DeviceTurnOn, EvdebexCmd.DISPLAY_TURN_OFF, EvdebexCmd.DISPLAY_TURN_ON, EvdebexCmd.disconnect })
             {
                 Assert.Equal(frame[2], Exchange(frame)[2]);
             }
