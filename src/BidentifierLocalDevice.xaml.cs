@@ -166,7 +166,7 @@ namespace BidentifieR100
                         {
                             var ip = item.IP_Address;
                             PingReply p = PingDevice(ip, 3);
-                            if (p.Status == IPStatus.Success)
+                            if (p != null && p.Status == IPStatus.Success)
                             {
                                 this.Dispatcher.Invoke(() =>
                                 {
@@ -184,7 +184,7 @@ namespace BidentifieR100
 
                             list_host.UpdateLayout();
                             list_host.ScrollIntoView(list_host.SelectedItem);
-                            list_host.SelectedIndex = list_host.Items.Count;
+                            list_host.SelectedIndex = list_host.Items.Count - 1;
                         }
                     }
                     Mouse.OverrideCursor = Cursors.Arrow;
@@ -216,6 +216,7 @@ namespace BidentifieR100
                 if (p.Status != IPStatus.Success)
                     while (watchdog-- != 0 && p.Status != IPStatus.Success)
                         p = ping.Send(ip, 10);
+                ping.Dispose();
 
             }
             catch (Exception)
@@ -242,7 +243,13 @@ namespace BidentifieR100
             List<Task> tasks = new List<Task>();
             scanning = true;
             devices.Clear();
-            conf.Devices.Clear();
+            if (conf == null && System.IO.File.Exists(path))
+            {
+                conf = _configurator.Read(path);
+            }
+            // Without a config file a new one is started, which the sweep fills.
+            if (conf == null) conf = new Config();
+            conf.Devices = new List<Devices>();
             _configurator.Write(path, conf);
             this.Dispatcher.Invoke(() =>
             {
@@ -252,11 +259,6 @@ namespace BidentifieR100
             String[] splittedIp = localIp.Split('.');
             String tempLocalIp = $"{splittedIp[0]}.{splittedIp[1]}.{splittedIp[2]}.";
             this.scanDevice = new List<string[]>();
-
-            if (conf == null && System.IO.File.Exists(path))
-            {
-                conf = _configurator.Read(path);
-            }
 
             // Pings only serve to fill the ARP table; replies are ignored and devices are found
             // from ARP afterwards.
@@ -286,9 +288,9 @@ namespace BidentifieR100
                     {
                         string mac = item.MacAddress;
                         device = new string[] { item.Ip, mac };
-                        // Only entries whose MAC contains this vendor prefix are treated as
+                        // Only entries whose MAC starts with this vendor prefix are treated as
                         // devices.
-                        if (mac.Contains("78-04-73"))
+                        if (mac.StartsWith("78-04-73"))
                         {
                             MyItem row = new MyItem { Host = MacParser(item.MacAddress), Status = "Online", Ip = item.Ip };
                             list_host.Items.Add(row);
@@ -311,6 +313,7 @@ namespace BidentifieR100
         private async Task PingAndUpdateAsync(Ping ping, string ip)
         {
             await ping.SendPingAsync(ip, 5000);
+            ping.Dispose();
 
             await Task.Run(IncrementScanProgress);
         }
@@ -350,7 +353,7 @@ namespace BidentifieR100
             throw new Exception("No network adapters with an IPv4 address in the system!");
         }
 
-        private void SetNetworkSSID()
+        private bool SetNetworkSSID()
         {
             var ssid = ssid_txt.Text;
             var pwd = psw_txt.Text;
@@ -363,13 +366,14 @@ namespace BidentifieR100
                 }
                 else
                 {
-                    SetClientNetworkSettingsIntoDevice(ssid, pwd);
+                    return SetClientNetworkSettingsIntoDevice(ssid, pwd);
                 }
             }
             catch (Exception)
             {
 
             }
+            return false;
         }
 
         /// <summary>
@@ -381,7 +385,11 @@ namespace BidentifieR100
             return "'" + (value ?? "").Replace("'", "'\\''") + "'";
         }
 
-        private void SetClientNetworkSettingsIntoDevice(string ssid, string pwd)
+        /// <summary>
+        /// True only when the device took both lines: with no SSH session RunCommand throws, and a
+        /// write that fails ends with a non-zero exit status.
+        /// </summary>
+        private bool SetClientNetworkSettingsIntoDevice(string ssid, string pwd)
         {
             try
             {
@@ -390,12 +398,13 @@ namespace BidentifieR100
                 // so the file ends up holding exactly the SSID and PWD lines.
                 string content1 = $"echo SSID={ShellQuote(ssid)} > {path}";
                 string content2 = $"echo PWD={ShellQuote(pwd)} >> {path}";
-                SSH.SendToMcuSsh(content1, _mainWindow.sshClient);
+                bool written = _mainWindow.sshClient.RunCommand(content1).ExitStatus == 0;
                 System.Threading.Thread.Sleep(50);
-                SSH.SendToMcuSsh(content2, _mainWindow.sshClient);
+                return written && _mainWindow.sshClient.RunCommand(content2).ExitStatus == 0;
             }
             catch (Exception)
             {
+                return false;
             }
         }
 
@@ -479,14 +488,15 @@ namespace BidentifieR100
 
         private void Add_btn_Click(object sender, RoutedEventArgs e)
         {
-            SetNetworkSSID();
+            bool sent = SetNetworkSSID();
             if (MessageBox.Show("Do you want to switch connection to " + ssid_txt.Text + "?", "Question",
                 MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
             {
                 // Streaming is stopped and client mode is sent before the SSH link is dropped,
                 // because the device is expected to leave its own network once it switches.
+                // Client mode is sent only when the device holds the new SSID and password.
                 SSH.SendToMcuSsh(EvdebexCmd.SSH_STARTSTREAM_OFF, _mainWindow.sshClient);
-                string ret = SSH.SendToMcuSsh(EvdebexCmd.WIFI_CLIENT, _mainWindow.sshClient);
+                string ret = sent ? SSH.SendToMcuSsh(EvdebexCmd.WIFI_CLIENT, _mainWindow.sshClient) : "";
                 try
                 {
                     _mainWindow.sshClient.Disconnect();
@@ -512,6 +522,8 @@ namespace BidentifieR100
                         if (connected)
                         {
                             scan_btn.IsEnabled = true;
+                            if (conf == null) conf = new Config();
+                            if (conf.Router == null) conf.Router = new Router();
                             conf.Router.SSID = ssid_txt.Text;
                             conf.Router.Password = psw_txt.Text;
                             _configurator.Write(path, conf);

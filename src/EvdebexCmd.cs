@@ -35,6 +35,7 @@ namespace BidentifieR100
         public static readonly byte[] GetPositionName = { 0xE6, 0x05, 0x32 };
         public static readonly byte[] SetPositionStatus = { 0xE6, 0x05, 0x34 };
         public static readonly byte[] setReticleCenter = { 0xE6, 0x05, 0x35 };
+        public static readonly byte[] GetPositionType = { 0xE6, 0x05, 0x36 };
 
         // Arguments; 0x00 asks for the current value.
         public static readonly byte[] GetCurrentPalette = { 0x00 };

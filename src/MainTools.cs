@@ -41,8 +41,8 @@ namespace BidentifieR100
         public string PortName { get; set; }
 
         /// <summary>
-        /// Shared by all exchanges, including the background ones started for palette and zoom, so
-        /// the last reply wins.
+        /// Shared by the exchanges on the calling thread; the background ones started for palette
+        /// and zoom drop their replies, so they don't overwrite it mid-read.
         /// </summary>
         private byte[] result = new byte[0];
         private byte deviceId;
@@ -430,7 +430,7 @@ namespace BidentifieR100
         /// </summary>
         public void PaletteSelected(byte[] numArray)
         {
-            if (!init) Task.Factory.StartNew(() => SendReceive.SendAndReceive(communication, receive, numArray, out result));
+            if (!init) Task.Factory.StartNew(() => SendReceive.SendAndReceive(communication, receive, numArray, out _));
         }
 
         /// <summary>
@@ -452,8 +452,7 @@ namespace BidentifieR100
 
 
         /// <summary>
-        /// Any failure is swallowed, so byte 3 of the previous reply, or of an empty buffer, is
-        /// read instead.
+        /// A failed exchange leaves result null, so reading byte 3 throws to the caller.
         /// </summary>
         public byte StatusRequest()
         {
@@ -480,7 +479,7 @@ namespace BidentifieR100
             {
                 var bytes = commands.Zoom(mainWindow.slide.Value);
                 Task.Factory.StartNew(() =>
-                    SendReceive.SendAndReceive(communication, textReceive, bytes, out result));
+                    SendReceive.SendAndReceive(communication, textReceive, bytes, out _));
             }
         }
     }

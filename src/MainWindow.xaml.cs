@@ -41,6 +41,7 @@ namespace BidentifieR100
 
         public RS232Comm rs232Config; //communication setup object
         private VideoFileWriter _writer;
+        private readonly object writerLock = new object();
 
         private NUCSettingsFlir nucSettingsFlir;
 
@@ -79,7 +80,7 @@ namespace BidentifieR100
         private string fullPathMediaFolder;
 
         public const string user = "root"; //ssh client username
-        public const string psw = "<ssh-password>"; //ssh client password
+        public static readonly string psw = Properties.Settings.Default.SshPassword; //ssh client password
         private const string clientHost = ""; //ssh client host ip
 
         public string hotspotDevName;
@@ -274,7 +275,7 @@ namespace BidentifieR100
                         string result =SSH.SendToMcuSsh(EvdebexCmd.SSH_Status, sshClient); //validate device status 
                         string[] status = CommandParser(result);   //server status request
 
-                        if (!status[3].Contains(""))           //no ACK received - connection lost
+                        if (!status[3].Equals("01"))           //no ACK received - connection lost
                         {
 
                             DisableEnableUIElements(false);         //disable UI buttons if failed
@@ -292,7 +293,10 @@ namespace BidentifieR100
                     }
                     catch (Exception)
                     {
-
+                        // A short or missing reply, or a dropped session, is a lost link too.
+                        DisableEnableUIElements(false);
+                        DispacherTimer(false);
+                        ConnectionLost();
                     }
                 }
 
@@ -457,6 +461,7 @@ namespace BidentifieR100
                 string ip = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "path.txt");
 
                 ConnectionInfo conn = new ConnectionInfo(ip, user, new PasswordAuthenticationMethod(user, psw));
+                sshClient?.Dispose();
                 sshClient = new SshClient(conn);
                 sshClient.Connect();
 
@@ -502,9 +507,9 @@ namespace BidentifieR100
                    SSH.SendToMcuSsh(EvdebexCmd.SSH_STARTSTREAM_ON, sshClient);
 
                    stream = "tcp://" + ip + ":1234";
-                   PlayVlc(stream);
+                   this.Dispatcher.Invoke(() => PlayVlc(stream));
 
-                   GetGpsCoordinatesWifi(); 
+                   this.Dispatcher.Invoke(GetGpsCoordinatesWifi);
 
                    this.Dispatcher.Invoke(() =>
                    {
@@ -571,6 +576,7 @@ namespace BidentifieR100
                 string ip = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "path.txt");
 
                 ConnectionInfo conn = new ConnectionInfo(ip, user, new PasswordAuthenticationMethod(user, psw));
+                sshClient?.Dispose();
                 sshClient = new SshClient(conn);
                 sshClient.Connect();
 
@@ -616,7 +622,7 @@ namespace BidentifieR100
                     string gps = SSH.SendToMcuSsh(EvdebexCmd.SSH_GPS_GET, sshClient);
                     GetGpsStateWifi(gps);
 
-                    GetGpsCoordinatesWifi();
+                    this.Dispatcher.Invoke(GetGpsCoordinatesWifi);
 
                 });
 
@@ -1279,8 +1285,9 @@ namespace BidentifieR100
                 videoSource.VideoResolution = vcarr[videoResolutionIndex];
                 framerate = videoSource.VideoCapabilities[index].AverageFrameRate;
 
-                // NewFrame is subscribed again each time this runs, on a source that may already
-                // have a handler attached from PlayUsbVideo.
+                // The handler that PlayUsbVideo attached is taken off first, so each frame is
+                // handled once.
+                videoSource.NewFrame -= VideoSource_NewFrame;
                 videoSource.NewFrame += VideoSource_NewFrame;
                 OpenVideoSource(videoSource);
             }
@@ -1297,10 +1304,8 @@ namespace BidentifieR100
             {
                 if (localBtn.IsChecked == true)
                 {
-                    // hh is the 12-hour clock with no AM/PM marker. Two snapshots taken 12 hours
-                    // apart on the same day get the same name, and the later one overwrites the
-                    // earlier.
-                    string res = fullPathMediaFolder + "SNAP" + DateTime.Now.ToString("ddMMyyyy_hhmmss") + ".jpeg";
+                    // HH is the 24-hour clock, so snapshots taken 12 hours apart get different names.
+                    string res = fullPathMediaFolder + "SNAP" + DateTime.Now.ToString("ddMMyyyy_HHmmss") + ".jpeg";
 
                     if (res != string.Empty)
                     {
@@ -1366,9 +1371,8 @@ namespace BidentifieR100
                             {
                                 rec_indication.Visibility = Visibility.Visible;
                             });
-                            // Uses the same 12-hour timestamp pattern as snapshots, so recordings
-                            // started 12 hours apart on the same day share a name.
-                            string destination = fullPathMediaFolder + "VID" + DateTime.Now.ToString("ddMMyyyy_hhmmss") + ".avi";
+                            // Uses the same 24-hour timestamp pattern as snapshots.
+                            string destination = fullPathMediaFolder + "VID" + DateTime.Now.ToString("ddMMyyyy_HHmmss") + ".avi";
 
                             FileInfo fileInfo = new FileInfo(destination);
 
@@ -1386,9 +1390,9 @@ namespace BidentifieR100
                         else  //stop recording
                         {
                             record.Content = "Start Record";
-                            // _recording is cleared before Close, so the frame handler stops
-                            // writing before the writer is closed and disposed.
-                            _recording = false;
+                            // _recording is cleared under the frame handler's lock before Close, so
+                            // a frame being written finishes before the writer is closed and disposed.
+                            lock (writerLock) _recording = false;
                             _writer.Close();
                             Thread.Sleep(50);
                             _writer.Dispose();
@@ -1456,6 +1460,8 @@ namespace BidentifieR100
                 // Any earlier playlist is stopped and cleared first, so only the new stream is
                 // queued. If the player was already disposed, errors are ignored.
                 this.PlayList_Stop();
+                // PlayList_Stop disposes a playing control, so a new one takes its place.
+                if (axVLC.IsDisposed) Add_AXL_Player();
                 axVLC.playlist.items.clear();
 
             }
@@ -1505,6 +1511,11 @@ namespace BidentifieR100
         #region------------------------------ UPNP files parser procedures for ethernet connection-----------------
         private void Download()     //download files from device to local folder
         {
+            // Nothing to fetch with no item selected or before the first listing.
+            if (ContentBrowser.SelectedItem == null || url == null)
+            {
+                return;
+            }
             using (WebClient wc = new WebClient())
             {
 
@@ -1541,7 +1552,7 @@ namespace BidentifieR100
 
         private void Wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            MessageBox.Show("Download complete!");
+            MessageBox.Show(e.Error == null ? "Download complete!" : "Download failed!");
             progressBar.Value = 0;
         }
 
@@ -1605,11 +1616,9 @@ namespace BidentifieR100
                     {
                         sshClient.Connect();
                         var cmd = sshClient.CreateCommand(cmdString); //write media playlist on device
-                        // BeginExecute starts the command and returns without waiting for the
-                        // script to finish. The client is disconnected right after in the finally
-                        // block. The only pause before the playlist is downloaded is the fixed 100
-                        // ms sleep below.
-                        cmd.BeginExecute();
+                        // Execute waits for the script to finish writing the playlist before the
+                        // client is disconnected in the finally block.
+                        cmd.Execute();
                     }
                     finally
                     {
@@ -1638,6 +1647,7 @@ namespace BidentifieR100
 
                         cnt++;
                     }
+                    streamReader.Close();
 
 
                     ContentBrowser.Items.Clear();
@@ -1664,12 +1674,12 @@ namespace BidentifieR100
                         url.Add(uri);
                     }
 
-                    streamReader.Close();
-
                     Mouse.OverrideCursor = Cursors.Arrow;
                 }
                 catch (Exception)
                 {
+                    Mouse.OverrideCursor = Cursors.Arrow;
+                    MessageBox.Show("Media list could not be loaded!");
                 }
             });
         }
@@ -2193,8 +2203,9 @@ namespace BidentifieR100
         {
             // Runs on the capture thread for every frame. It only writes while _recording is true,
             // which Record sets after _writer is opened and clears before it is closed.
-            if (_recording)
-                _writer.WriteVideoFrame(eventArgs.Frame);
+            lock (writerLock)
+                if (_recording)
+                    _writer.WriteVideoFrame(eventArgs.Frame);
 
         }
 

@@ -8,7 +8,7 @@ namespace BidentifieR100
     {
         private static int watchdog = 1000;
         public const string user = "root";
-        public const string psw = "<ssh-password>";
+        public static readonly string psw = Properties.Settings.Default.SshPassword;
 
         public static string SendToMcuSsh(string command, SshClient sshClient)
         {
@@ -56,9 +56,8 @@ namespace BidentifieR100
                 try
                 {
                     sftp.Connect();
-                    // OpenWrite does not truncate, so a shorter download leaves old bytes at the
-                    // end of playlist.txt.
-                    using (var fileStream = System.IO.File.OpenWrite(AppDomain.CurrentDomain.BaseDirectory + "playlist.txt"))
+                    // Create truncates, so playlist.txt holds only the downloaded list.
+                    using (var fileStream = System.IO.File.Create(AppDomain.CurrentDomain.BaseDirectory + "playlist.txt"))
                     {
                         sftp.DownloadFile("/bdr/playlist.txt", fileStream);
                     }

@@ -66,7 +66,13 @@ namespace BidentifieR100
                             // settle before the first exchange.
                             Thread.Sleep(150);
                             communication = new CommunicationRS232(rs232Config);
-                            SendReceive.Connect(communication);
+                            // A port that does not open is not handed on; the dialog stays open
+                            // for another choice.
+                            if (!SendReceive.Connect(communication))
+                            {
+                                MessageBox.Show("Check port!");
+                                return;
+                            }
                             Thread.Sleep(150);
                             Commands = new FlirComm();
                             main.commands = Commands;

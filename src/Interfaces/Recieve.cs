@@ -197,9 +197,9 @@ namespace BidentifieR100.Interfaces
         {
         }
 
-        private short hexToInt(byte[] data)
+        private int hexToInt(byte[] data)
         {
-            short retVal = -1;
+            int retVal = -1;
 
             if (data.Length == 0)
             {
@@ -211,7 +211,7 @@ namespace BidentifieR100.Interfaces
             }
             else
             {
-                retVal = (short)(data[0] << 8 | data[1]);
+                retVal = data[0] << 8 | data[1];
             }
             return retVal;
         }
@@ -254,7 +254,7 @@ namespace BidentifieR100.Interfaces
                 byte[] tower = headerData.ToArray();
                 byte[] length = new byte[2];
                 Array.Copy(tower, 3, length, 0, 2);                
-                short inputLength = hexToInt(length);
+                int inputLength = hexToInt(length);
 
                 int dataWaitCount = 100;
                 // The wait covers the payload plus two trailing bytes, but only the payload is
@@ -361,9 +361,9 @@ namespace BidentifieR100.Interfaces
         {
         }
 
-        private short hexToInt(byte[] data)
+        private int hexToInt(byte[] data)
         {
-            short retVal = -1;
+            int retVal = -1;
 
             if (data.Length == 0)
             {
@@ -375,7 +375,7 @@ namespace BidentifieR100.Interfaces
             }
             else
             {
-                retVal = (short)(data[0] << 8 | data[1]);
+                retVal = data[0] << 8 | data[1];
             }
             return retVal;
         }
@@ -416,7 +416,7 @@ namespace BidentifieR100.Interfaces
                 byte[] tower = headerData.ToArray();
                 byte[] length = new byte[2];
                 Array.Copy(tower, 3, length, 0, 2);
-                short inputLength = hexToInt(length);
+                int inputLength = hexToInt(length);
 
                 int dataWaitCount = 100;
                 while (communication.BytesToRead < inputLength + 2)

@@ -48,5 +48,14 @@ namespace BidentifieR100.Properties {
                 this["para1"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<ssh-password>")]
+        public string SshPassword {
+            get {
+                return ((string)(this["SshPassword"]));
+            }
+        }
     }
 }

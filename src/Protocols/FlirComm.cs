@@ -36,7 +36,7 @@ namespace BidentifieR100.Protocols
 
         public override byte[] Disconnect( )
         {
-            byte[] retVal = CheckSumEvdebex.CheckSum( EvdebexCmd.disconnect );
+            byte[] retVal = EvdebexCmd.disconnect;
             return retVal;
         }
 
@@ -138,7 +138,7 @@ namespace BidentifieR100.Protocols
         public override byte[] GetTypeofPosition( int input )
         {
             byte[] conv = { Convert.ToByte( input ) };
-            byte[] retVal = CheckSumEvdebex.CheckSum( ConcatTool.Concat( EvdebexCmd.ReticleType, conv ) );
+            byte[] retVal = CheckSumEvdebex.CheckSum( ConcatTool.Concat( EvdebexCmd.GetPositionType, conv ) );
             return retVal;
         }
 

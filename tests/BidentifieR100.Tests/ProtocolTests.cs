@@ -36,12 +36,28 @@ namespace BidentifieR100.Tests
             Assert.Empty(commands.Palette(7));
             Assert.Equal(commands.Zoom(1), commands.Zoom(1.9));
             Assert.Throws<OverflowException>(() => commands.SetNucTimeInterval(300));
+            // A frame's length byte counts the whole frame.
+            Assert.Equal(commands.Disconnect()[1], commands.Disconnect().Length);
+            // Asking for a position's type must not set the reticle type.
+            Assert.NotEqual(commands.SetReticleType(1)[2], commands.GetTypeofPosition(1)[2]);
         }
 
         [Fact]
         public void FlirFrameCarriesHeaderAndDataCrc()
         {
             Assert.Equal(new byte[] { 0x6E, 0x00, 0x00, 0x82, 0x00, 0x02, 0xAA, 0xC3, 0x16, 0x00, 0xA9, 0xD5 }, commands.TakeSnapshot());
+        }
+
+        [Fact]
+        public void FlirFrameOf32KiBIsReceivedWhole()
+        {
+            // 0x6E, the function, a byte count of 0x8000, the header CRC, the data and its CRC.
+            byte[] frame = ConcatTool.Concat(new byte[] { 0x6E, 0x00, 0x00, 0x82, 0x80, 0x00, 0x00, 0x00 }, new byte[0x8000], new byte[2]);
+            byte[] received = null;
+            Assert.True(new RecieveImage().Receive(new ArrivedLink(frame), ref received));
+            Assert.Equal(0x8000, received.Length);
+            Assert.True(new ReceiveFlir().Receive(new ArrivedLink(frame), ref received));
+            Assert.Equal(frame, received);
         }
 
         [Fact]
@@ -69,6 +85,42 @@ namespace BidentifieR100.Tests
             {
                 Assert.Equal("", SSH.SendToMcuSsh(EvdebexCmd.SSH_Status, client));
             }
+        }
+    }
+
+    /// <summary>
+    /// A link whose reply has all arrived: each read takes the next bytes in order.
+    /// </summary>
+    internal sealed class ArrivedLink : ICommunication
+    {
+        private readonly Queue<byte> bytes;
+
+        public ArrivedLink(byte[] reply)
+        {
+            bytes = new Queue<byte>(reply);
+        }
+
+        public int BytesToRead => bytes.Count;
+        public byte HandShake { get; set; }
+        public void Open() { }
+        public void Close() { }
+        public bool IsOpened() => true;
+        public bool Send(byte[] data) => true;
+
+        public byte[] Receive(int offset, int count)
+        {
+            byte[] buffer = new byte[offset + count];
+            for (int i = 0; i < count; i++)
+            {
+                buffer[offset + i] = bytes.Dequeue();
+            }
+            return buffer;
+        }
+
+        public bool WaitForHandShake(ref byte[] acknowledge, int timeout)
+        {
+            acknowledge[0] = bytes.Dequeue();
+            return acknowledge[0] == HandShake;
         }
     }
 }
